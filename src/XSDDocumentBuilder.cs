@@ -27,6 +27,7 @@ namespace XSDDocumenter
         public bool Parse()
         {
             bool success = true;
+            string startDirectory = Directory.GetCurrentDirectory();
             // The list can grow while looping, since each parsed document adds its includes; a
             // count-based loop picks up those new entries.
             for (int ii = 0; ii < _filesToParse.Count && success; ii++)
@@ -61,7 +62,7 @@ namespace XSDDocumenter
             }
 
             //Return current directory back to original starting directory
-            SetWorkingEnvironment(_rootPath);
+            Directory.SetCurrentDirectory(startDirectory);
 
             return success;
         }

@@ -119,7 +119,7 @@ namespace XSDDocumenter
 
             // Runs after includes are resolved, because element references may be looked up
             // through IncludeResolved.
-            foreach (XSDParsedElement element in _elements)
+            foreach (XSDParsedElement element in _elements.Concat(_complexTypes))
             {
                 if (!element.ResolveElementReferences())
                 {
@@ -128,6 +128,7 @@ namespace XSDDocumenter
                     break;
                 }
             }
+            ret &= _attributes.All(attrib => attrib.ResolveElementReferences());
             return ret;
         }
 
@@ -242,8 +243,7 @@ namespace XSDDocumenter
         public void OutputHtmlDocument(string outputPath)
         {
             string title = GetHtmlTitle();
-            // Joined with a backslash, so the output path format is Windows-style.
-            HtmlStreamWriter swOut = new HtmlStreamWriter(outputPath + "\\" + HtmlFileName);
+            HtmlStreamWriter swOut = new HtmlStreamWriter(Path.Combine(outputPath, HtmlFileName));
             swOut.WriteLine("<html>");
             swOut.WriteLine("  <head>");
             swOut.WriteLine("    <title>{0}</title>", title);
@@ -297,15 +297,14 @@ namespace XSDDocumenter
                     // another document as a separate tree.
                     if (drawRoot || elem.ReferencedBy.Any(x => x.ParentDocument != this))
                     {
-                        // Documents that no other document includes draw their trees flat, with no
-                        // link back to a parent.
-                        bool flatEnabled = _includedByDoc.Count == 0;
+                        // Documents that no other document includes, and elements that nothing refers
+                        // to, draw their trees flat, with no link back to a parent.
+                        bool flatEnabled = _includedByDoc.Count == 0 || elem.ReferencedBy.Count == 0;
                         swOut.WriteLine("      <div id=\"hierarchy\">");
                         if (!flatEnabled)
                         {
                             // Several referrers show "..."; a single one links back to that
-                            // referrer's diagram. An element with no referrers would fail at
-                            // ElementAt(0).
+                            // referrer's diagram.
                             if (elem.ReferencedBy.Count > 1)
                             {
                                 swOut.WriteLine("        <span class=\"shrinkable\">...</span>");
@@ -619,8 +618,8 @@ namespace XSDDocumenter
         {
             string complexName = XSDParsed.GetNodeAttribute(node, "name");
             // Unnamed complex types are skipped; their content is picked up by the elements under
-            // them.
-            if (complexName != null)
+            // them. Element refs of a named complex type are kept as its children.
+            if (complexName != null || XSDParsed.GetNodeAttribute(node, "ref") != null)
             {
                 if (node.ParentNode == _rootSchema.Node)
                 {
@@ -654,9 +653,9 @@ namespace XSDDocumenter
             }
             else
             {
-                // Nested attributes go to the last top-level element, even if that element is not
-                // their real ancestor.
-                XSDParsedElement parent = _elements.Last();
+                // Attributes of a named complexType belong to that type; other nested attributes go
+                // to the last top-level element.
+                XSDParsedElement parent = IsChildOfNamed(node, "complextype", null, 2) ? _complexTypes.Last() : _elements.Last();
                 parent.AddAttribute(new XSDParsedAttribute(this, parent, node));
             }
             return true;
