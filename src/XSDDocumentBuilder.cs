@@ -6,7 +6,6 @@ namespace XSDDocumenter
 {
     class XSDDocumentBuilder
     {
-        private readonly string _rootPath;
         private readonly string _outputPath;
 
         private List<string> _filesToParse = new List<string>();
@@ -18,7 +17,6 @@ namespace XSDDocumenter
         /// </summary>
         public XSDDocumentBuilder(string outputPath, string rootPath)
         {
-            _rootPath = rootPath;
             _outputPath = Path.GetFullPath(outputPath);
 
             AddFileToParse(rootPath);
