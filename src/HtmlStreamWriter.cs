@@ -7,7 +7,7 @@ namespace XSDDocumenter
     /// <summary>
     /// Writes HTML lines, indenting each by the count of tags still open after the lines before it.
     /// </summary>
-    class HtmlStreamWriter
+    class HtmlStreamWriter : IDisposable
     {
         private StreamWriter _swOut;
         private int _indentLevel;
@@ -19,6 +19,8 @@ namespace XSDDocumenter
             _swOut = new StreamWriter(outFile);
             _swOut.AutoFlush = true;
         }
+
+        public void Dispose() => _swOut.Dispose();
 
         public void WriteLine(string value)
         {

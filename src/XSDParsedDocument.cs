@@ -243,7 +243,7 @@ namespace XSDDocumenter
         public void OutputHtmlDocument(string outputPath)
         {
             string title = GetHtmlTitle();
-            HtmlStreamWriter swOut = new HtmlStreamWriter(Path.Combine(outputPath, HtmlFileName));
+            using HtmlStreamWriter swOut = new HtmlStreamWriter(Path.Combine(outputPath, HtmlFileName));
             swOut.WriteLine("<html>");
             swOut.WriteLine("  <head>");
             swOut.WriteLine("    <title>{0}</title>", title);
@@ -547,7 +547,8 @@ namespace XSDDocumenter
             if (schemaLocation != null)
             {
                 _includes.Add(new XSDParsedInclude(this, node));
-                _parent.AddFileToParse(schemaLocation);
+                // Made absolute while this file's directory is current, since the include is relative to it.
+                _parent.AddFileToParse(Path.GetFullPath(schemaLocation));
             }
             return true;
         }

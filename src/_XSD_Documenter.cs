@@ -23,6 +23,8 @@ namespace XSDDocumenter
         XSDParsedElement _refResolved;              // The element reference resolved against the other parsed xml
         XSDParsed _typeResolved;                    // The element type resolved against the other parsed xml
         readonly bool _isRoot;
+        bool _inDiagram;                            // Its children are being drawn further up the diagram
+        bool _inReferenceName;                      // Its referrers are being walked for a path name
 
         // Construct an instance of a parsed XML element with the XML node that creates the element
         public XSDParsedElement (
@@ -106,7 +108,8 @@ namespace XSDDocumenter
                 // Resolve this element if its defined as a type
                 if (_type != null)
                 {
-                    _typeResolved = ParentDocument.LinkGetTypeReference(_type, _parent, true);
+                    // A top-level element has no parent, so it is itself recorded as the referrer.
+                    _typeResolved = ParentDocument.LinkGetTypeReference(_type, _parent ?? this, true);
                     if (_typeResolved == null)
                     {
                         Console.WriteLine($"Failed resolve of target type '{_type}' in element '{this.Name}' of file '{this.ParentDocument.FilePath}'");
@@ -143,14 +146,18 @@ namespace XSDDocumenter
         /// </summary>
         public string GetFullReferenceName (string name) // Get the full reference name of this element (trailing references without indexes)
         {
-            if (_referencedBy.Count > 1)
+            // A referrer met again on the way up is a recursive structure, which has no single
+            // path either.
+            if (_referencedBy.Count > 1 || _inReferenceName)
             {
                 // A null or whitespace name gives the bare "..." with no trailing slash.
                 name = "..." + (string.IsNullOrWhiteSpace(name) ? "" : "/" + name);
             }
             else if (_referencedBy.Count == 1)
             {
+                _inReferenceName = true;
                 name = GetFullReferenceName(name, 0);
+                _inReferenceName = false;
             }
 
             return name;
@@ -182,8 +189,10 @@ namespace XSDDocumenter
         public void OutputHtmlDiagram (HtmlStreamWriter swOut, XSDParsedDocument withinDoc = null, bool collapsed = false) // Output the element diagram html
         {
             // Only children belonging to withinDoc are drawn, so each page's tree stops at its own
-            // document boundary.
-            var children = FindHtmlDiagramChildren(withinDoc);
+            // document boundary. An element whose children are already being drawn above it is
+            // drawn again without them, so a recursive structure ends there.
+            XSDParsedElement drawn = Name != null ? this : _refResolved;
+            var children = drawn._inDiagram ? new List<XSDParsedElement>() : FindHtmlDiagramChildren(withinDoc);
             // A sole child gets the "sole" class and forces its branch open, so single chains are
             // never hidden behind an extra click.
             bool sole = children.Count == 1;
@@ -225,12 +234,14 @@ namespace XSDDocumenter
             if (children.Count > 0)
             {
                 swOut.WriteLine($"<ul class=\"{((!collapsed | sole) ? "active" : "nested")}\">");
+                drawn._inDiagram = true;
                 foreach (var child in children)
                 {
                     swOut.WriteLine($"<li{(sole ? " class=\"sole\"" : "")}>");
                     child.OutputHtmlDiagram(swOut, withinDoc, true);
                     swOut.WriteLine("</li>");
                 }
+                drawn._inDiagram = false;
                 swOut.WriteLine("</ul>");
             }
         }
@@ -767,7 +778,7 @@ namespace XSDDocumenter
                     foreach (string unionType in _union)
                     {
                         // Union members are linked as anchors inside this same document's page.
-                        swOut.WriteLine($"        <tr><td><a href={ParentDocument.HtmlFileName}#{unionType}>{unionType}</a></td></tr>");
+                        swOut.WriteLine($"        <tr><td><a href=\"{ParentDocument.HtmlFileName}#{unionType}\">{unionType}</a></td></tr>");
                     }
                 }
                 else if (_enum.Count > 0)
@@ -831,7 +842,7 @@ namespace XSDDocumenter
         bool ParseNode(XmlNode node)
         {
             // Switch based on the lowercase of the parsed name
-            switch (node.LocalName.ToLower())
+            switch (node.LocalName.ToLowerInvariant())
             {
                 case "restriction":
                     _type = GetNodeAttribute(node, "base");
@@ -888,7 +899,7 @@ namespace XSDDocumenter
                 case "union":
                     // memberTypes is a whitespace-separated list. A missing attribute adds no
                     // members.
-                    foreach (string memberType in GetNodeAttribute(node, "memberTypes")?.Split() ?? new string[0])
+                    foreach (string memberType in GetNodeAttribute(node, "memberTypes")?.Split((char[])null, StringSplitOptions.RemoveEmptyEntries) ?? new string[0])
                     {
                         _union.Add(memberType);
                     }

@@ -59,6 +59,13 @@ namespace XSDDocumenter.Tests
             Assert.Contains("<a href=\"common.html\">", cfgTerm);
             Assert.Contains("<a href=\"common.html#timeout\">timeout</a>", cfgTerm);
             Assert.Contains("<a href=\"cfg_term.html\">", Page("common.html"));
+
+            // An include beside the root still resolves after one in a subfolder.
+            Directory.CreateDirectory(Path.Combine(_workDir, "sub"));
+            Write("sub/one.xsd", "");
+            Write("two.xsd", "");
+            Write("root.xsd", "<xs:include schemaLocation=\"sub/one.xsd\"/>\n<xs:include schemaLocation=\"two.xsd\"/>\n");
+            Assert.Equal(0, Run("root.xsd", "out").exitCode);
         }
 
         [Fact]
@@ -90,6 +97,7 @@ namespace XSDDocumenter.Tests
   <xs:element name=""app"" type=""AppType""/><xs:element ref=""aid""/>
 </xs:sequence></xs:complexType></xs:element>
 <xs:element name=""aid"" type=""AidType""/>
+<xs:element name=""spare"" type=""AppType""/>
 <xs:complexType name=""AppType"">
   <xs:sequence><xs:element name=""label"" type=""AidType""/><xs:element ref=""aid""/></xs:sequence>
   <xs:attribute name=""kind"" type=""KindType""/>
@@ -105,12 +113,13 @@ namespace XSDDocumenter.Tests
             Assert.Matches("kind</td>\\s*<td><a href=\"#KindType\">", appType);
             Assert.Matches("label</td>\\s*<td><a href=\"#AidType\">", appType);
             Assert.Contains("<a href=\"#aid\">aid</a>", appType);
+            Assert.Contains("<a href=\"#spare\">spare</a>", appType);
             Assert.DoesNotContain("kind", Section(html, "aid"));
             Assert.Contains("<a href=\"#KindType\">", Section(html, "top"));
         }
 
         [Fact]
-        public void IncludedElementThatNothingRefersToIsDrawnFlat()
+        public void IncludedElementThatNothingRefersToIsDrawnFlatAndRecursionEnds()
         {
             Write("root.xsd", @"<xs:include schemaLocation=""common.xsd""/>
 <xs:element name=""root""><xs:complexType><xs:sequence><xs:element ref=""used""/></xs:sequence></xs:complexType></xs:element>
@@ -123,6 +132,11 @@ namespace XSDDocumenter.Tests
             Assert.Equal(0, Run("root.xsd", "out").exitCode);
             Assert.EndsWith("</html>", Page("root.html").TrimEnd());
             Assert.EndsWith("</html>", Page("common.html").TrimEnd());
+
+            Write("tree.xsd", @"<xs:element name=""node""><xs:complexType><xs:sequence><xs:element ref=""node""/></xs:sequence></xs:complexType></xs:element>
+");
+            Assert.Equal(0, Run("tree.xsd", "out").exitCode);
+            Assert.EndsWith("</html>", Page("tree.html").TrimEnd());
         }
     }
 }
