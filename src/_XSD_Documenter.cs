@@ -203,11 +203,11 @@ namespace XSDDocumenter
             {
                 if (children.Count > 0)
                 {
-                    htmlName = String.Format($"<a href=\"#{Name}\">{Name}</a>");
+                    htmlName = $"<a href=\"#{Name}\">{Name}</a>";
                 }
                 else
                 {
-                    htmlName = String.Format($"{Name}");
+                    htmlName = Name;
                 }
             }
             else if (_refTarget != null)
@@ -219,18 +219,18 @@ namespace XSDDocumenter
                     // being diagrammed. The link goes to that other file's "#Diagram" anchor when
                     // the target is in a different document from this element. Otherwise it goes
                     // to the local anchor written by OutputHtmlElement.
-                    htmlName = String.Format($"<a href=\"{(ParentDocument != _refResolved.ParentDocument ? _refResolved.ParentDocument.HtmlFileName + "#Diagram" : "#" + _refTarget)}\">[{_refTarget}]</a>");
+                    htmlName = $"<a href=\"{(ParentDocument != _refResolved.ParentDocument ? _refResolved.ParentDocument.HtmlFileName + "#Diagram" : "#" + _refTarget)}\">[{_refTarget}]</a>";
                 }
                 else
                 {
-                    htmlName = String.Format($"<a href=\"{(ParentDocument != _refResolved.ParentDocument ? _refResolved.ParentDocument.HtmlFileName + "#Diagram" : "#" + _refTarget)}\">{_refTarget}</a>");
+                    htmlName = $"<a href=\"{(ParentDocument != _refResolved.ParentDocument ? _refResolved.ParentDocument.HtmlFileName + "#Diagram" : "#" + _refTarget)}\">{_refTarget}</a>";
                 }
             }
 
             // The non-short-circuit "|" is a plain boolean OR here. A sole child is always shown
             // expanded, even inside a collapsed branch. The top-level call passes collapsed false,
             // and nested calls pass true.
-            swOut.WriteLine(String.Format($"<span{(children.Count > 0 ? $" class=\"{((!collapsed | sole) ? "shrinkable" : "expandable")}\"" : "")}>{htmlName}</span>"));
+            swOut.WriteLine($"<span{(children.Count > 0 ? $" class=\"{((!collapsed | sole) ? "shrinkable" : "expandable")}\"" : "")}>{htmlName}</span>");
             if (children.Count > 0)
             {
                 swOut.WriteLine($"<ul class=\"{((!collapsed | sole) ? "active" : "nested")}\">");
@@ -644,7 +644,7 @@ namespace XSDDocumenter
             {
                 // With no list, every optional column stays off, so only the Attribute name column
                 // is written.
-                attributes = new List<XSDParsedAttribute>() { };
+                attributes = new List<XSDParsedAttribute>();
             }
 
             // Output table header
