@@ -647,7 +647,6 @@ namespace XSDDocumenter
         /// <returns>Success indication</returns>
         private bool ParseNodeAttribute(XmlNode node)
         {
-             string name = XSDParsed.GetNodeAttribute(node, "name");
             if (node.ParentNode == _rootSchema.Node)
             {
                 _attributes.Add(new XSDParsedAttribute(this, null, node));

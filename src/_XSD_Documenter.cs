@@ -42,7 +42,7 @@ namespace XSDDocumenter
             // Name comes from the node's name attribute, while _refTarget and _type come from ref
             // and type. An element normally carries either Name or _refTarget, and row output
             // warns when both or neither are present.
-            Name = base.NodeName;
+            Name = NodeName;
             _refTarget = GetNodeAttribute("ref");
             _type = GetNodeAttribute("type");
             _referencedBy = new List<XSDParsedElement>();
@@ -227,13 +227,12 @@ namespace XSDDocumenter
                 }
             }
 
-            // The non-short-circuit "|" is a plain boolean OR here. A sole child is always shown
-            // expanded, even inside a collapsed branch. The top-level call passes collapsed false,
-            // and nested calls pass true.
-            swOut.WriteLine($"<span{(children.Count > 0 ? $" class=\"{((!collapsed | sole) ? "shrinkable" : "expandable")}\"" : "")}>{htmlName}</span>");
+            // A sole child is always shown expanded, even inside a collapsed branch. The top-level
+            // call passes collapsed false, and nested calls pass true.
+            swOut.WriteLine($"<span{(children.Count > 0 ? $" class=\"{((!collapsed || sole) ? "shrinkable" : "expandable")}\"" : "")}>{htmlName}</span>");
             if (children.Count > 0)
             {
-                swOut.WriteLine($"<ul class=\"{((!collapsed | sole) ? "active" : "nested")}\">");
+                swOut.WriteLine($"<ul class=\"{((!collapsed || sole) ? "active" : "nested")}\">");
                 drawn._inDiagram = true;
                 foreach (var child in children)
                 {
@@ -522,7 +521,7 @@ namespace XSDDocumenter
             _parent = parent;
 
             // Initialise accumulating parameters
-            Name = base.NodeName;
+            Name = NodeName;
             _refTarget = GetNodeAttribute("ref");
             _type = GetNodeAttribute("type");
             _referencedBy = new List<XSDParsedElement>();
